@@ -453,9 +453,9 @@ namespace Cubixx_Mobile {
                             m_Enemy_Edge[i].SetVisible(m_FaceVisible[i % (int)e_Face.e_FNone]);
 
                             // Edge enemies can only be destroyed for score after a nuke or a slide
-                            // direction in the Right..UpR range. This relies on the order of
+                            // direction in the Right..RightEnd range. This relies on the order of
                             // e_Slide_Dir.
-                            if (player_nuked_area || sd >= e_Slide_Dir.e_SD_Right && sd <= e_Slide_Dir.e_SD_UpR) {
+                            if (player_nuked_area || sd >= e_Slide_Dir.e_SD_Right && sd <= e_Slide_Dir.e_SD_RightEnd) {
                                 // Add score for making them dissapear off the screen
                                 if (m_Enemy_Edge[i].TestDeath()) {
                                     // Each edge enemy destroyed this way is worth a flat 1000

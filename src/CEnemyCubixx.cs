@@ -14,7 +14,8 @@ namespace Cubixx_Mobile
 		e_FBack,
 		e_FRight,
 		e_FBottom,
-		e_FTop
+		e_FTop,
+		e_FNone
 	}
 
 	public enum e_Rot_Phase

@@ -15,6 +15,16 @@ namespace Cubixx_Mobile
     {
 		const int m_MaxLives = 9;
 		
+		/// <summary>
+		/// The game's levels in order; e_LNone counts them, so e_LNone - 1 is the last level.
+		/// </summary>
+		public enum e_Levels
+		{
+			e_L1, e_L2, e_L3, e_L4, e_L5, e_L6, e_L7, e_L8, e_L9, e_L10,
+			e_L11, e_L12, e_L13, e_L14, e_L15, e_L16, e_L17, e_L18, e_L19, e_L20,
+			e_LNone
+		}
+		
 		int m_Lives;
 		int m_Level;
 		float m_PercTarget;
@@ -188,7 +198,7 @@ namespace Cubixx_Mobile
 			}
 		}
 		
-		public void SetUpFullScreenFade(float alpha, float avel)
+		public void SetUpFullScreenFade(float alpha, float avel = 0)
 		{
 			m_FadeAlpha = alpha;
 			m_FadeVel = avel;			

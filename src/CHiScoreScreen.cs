@@ -304,7 +304,7 @@ namespace Cubixx_Mobile
 					letter_string	= Convert.ToString((a + 1)) + ".";
 					m_Pos[a].SetString(letter_string);
 			
-					letter_string = save_data.m_Names[a];
+					letter_string = new string(save_data.m_Names[a]);
 					m_Name[a].SetString(letter_string);
 			
 					letter_string = Convert.ToString(save_data.m_Scores[a]);
@@ -323,7 +323,7 @@ namespace Cubixx_Mobile
 					letter_string	= Convert.ToString((a + 1)) + ".";
 					m_Pos[a].SetString(letter_string);
 			
-					letter_string = save_data.m_Names[a];
+					letter_string = new string(save_data.m_Names[a]);
 					m_Name[a].SetString(letter_string);
 			
 					letter_string = Convert.ToString(save_data.m_Scores[a]);
@@ -346,7 +346,7 @@ namespace Cubixx_Mobile
 					letter_string	= Convert.ToString((a + 1)) + ".";
 					m_Pos[a].SetString(letter_string);
 			
-					letter_string = save_data.m_Names[a];
+					letter_string = new string(save_data.m_Names[a]);
 					m_Name[a].SetString(letter_string);
 			
 					letter_string = Convert.ToString(save_data.m_Scores[a]);

@@ -41,6 +41,14 @@ namespace Cubixx_Mobile
 			e_SEMT_None
 		}
 		
+		/// <summary>
+		/// Loop types for LoadSoundEffect's loop_type; menu sounds play once.
+		/// </summary>
+		public static class e_SFX_Types
+		{
+			public const int e_SFX_Menu = 0;
+		}
+		
 		e_SE_MusicTracks m_LastMusicTrack;
 		e_SE_MusicTracks m_QueuedMusicTrack = e_SE_MusicTracks.e_SEMT_None;
 		
@@ -161,7 +169,7 @@ namespace Cubixx_Mobile
 			}
 		}
 		
-		public static void StopMusic (bool immediate)
+		public static void StopMusic (bool immediate = false)
 		{
 			if (_singletonInstance.m_BGMPlayer != null)
 			{
