@@ -387,8 +387,8 @@ namespace Cubixx_Mobile {
                     // moved by it, and the resulting movement vector is applied to enemies on that
                     // face.
                     CCubixxFace cc_face = m_FaceData[(int)m_Player.GetCurrentFace()];
-                    e_Slide_Dir sd = cc_face.GetSlideDir();
-                    int last_move_dist = cc_face.GetLastSlideDist();
+                    e_Slide_Dir sd = cc_face.GetSlideDir(true);
+                    int last_move_dist = cc_face.GetLastSlideDist(true);
                     Vector3 move_vec = m_Player.SlideObject(sd, last_move_dist);
 
                     // Update camera

@@ -972,11 +972,11 @@ namespace Cubixx_Mobile {
                             if(set_end) { break; }
                         }
                         m_LastSlideDist = dist ;
-                        for(int i = (127*m_FaceTextSize)+1; i < m_FaceTextSize*m_FaceTextSize-1; i++) {
-                            m_TextureData[i] = COL_DEAD ;
-                        }
+                        // The top row, corners excluded, is set dead so the first row shifted down
+                        // brings in dead pixels rather than the white border.
+                        for(int i = 1; i < 127; i++) { m_TextureData[i] = COL_DEAD ;}
                         // Runs from the bottom up so each row is read before it is overwritten.
-                        for(int x = 127; x >= (1 + dist); x--) { for(int y = 1; y < 127; y++) { SetPixelColAt(y,x, GetPixelColAt(y,x-1)); } }
+                        for(int x = 127; x >= dist; x--) { for(int y = 1; y < 127; y++) { SetPixelColAt(y,x, GetPixelColAt(y,x-1)); } }
                         for(int i = (127*m_FaceTextSize)+1; i < m_FaceTextSize*m_FaceTextSize-1; i++) {
                             m_TextureData[i] = COL_WHITE ;
                         }
@@ -1001,7 +1001,7 @@ namespace Cubixx_Mobile {
                         for(int x = 1; x < 127; x++) {
                             // Runs right to left so each source pixel is read before it is
                             // overwritten.
-                            for(int i = 127; i>= (1 + dist); i--) {
+                            for(int i = 127; i>= dist; i--) {
                                 SetPixelColAt(i,x, GetPixelColAt(i-dist,x));
                             }
                         }

@@ -154,6 +154,7 @@ namespace Cubixx_Mobile
 		{
 			// Capped at m_MaxLives so Render never indexes past m_LivesSprite.
 			m_Lives = Math.Min(m_Lives+1, m_MaxLives);
+			CSoundEngine.PlaySample(m_SFX_ExtraLife, false);
 		}
 		
 		public void AddAreaScore(int a_s)
@@ -517,7 +518,7 @@ namespace Cubixx_Mobile
 			
 			// One life per full 100000 points. The remainder carries over, so a single large award
 			// can grant several lives.
-			while(m_ExtraLifeCount > 100000)
+			while(m_ExtraLifeCount >= 100000)
 			{				
 				m_ExtraLifeCount -= 100000;
 			

@@ -311,22 +311,25 @@ namespace Cubixx_Mobile
 					m_Scores[a].SetString(letter_string);
 				}
 			
+				// The reserved row gets its number, the new score and an empty name. Update fills
+				// the name in while it is typed.
+				letter_string	= Convert.ToString((m_LeaderBoardPos + 1)) + ".";
+				m_Pos[m_LeaderBoardPos].SetString(letter_string);
+				m_Name[m_LeaderBoardPos].SetString("");
 				letter_string	= Convert.ToString(m_PotentialNewScore);
-				// Only the score is set on the reserved row. Its number and name are filled in by
-				// Update while the name is typed.
 				m_Scores[m_LeaderBoardPos].SetString(letter_string);
 				
-				// Rows below are also read from the same index in the save data. The table isn't
-				// shifted down here, so the display shows the old entries in those rows.
+				// Rows below show the entries pushed down by the new one, so row a holds entry
+				// a - 1 and the last entry falls off.
 				for (int a = m_LeaderBoardPos+1;a < 10;a++)
 				{
 					letter_string	= Convert.ToString((a + 1)) + ".";
 					m_Pos[a].SetString(letter_string);
 			
-					letter_string = new string(save_data.m_Names[a]);
+					letter_string = new string(save_data.m_Names[a - 1]);
 					m_Name[a].SetString(letter_string);
 			
-					letter_string = Convert.ToString(save_data.m_Scores[a]);
+					letter_string = Convert.ToString(save_data.m_Scores[a - 1]);
 					m_Scores[a].SetString(letter_string);
 				}
 			

@@ -260,8 +260,6 @@ namespace Cubixx_Mobile
 				// *** update particle sprite ***
 				int vert_pos_index	= vert_off * 3; 
 				int vert_col_index	= vert_off * 4; 
-				// A line uses 2 vertices, not 6.
-				vert_off	= vert_off + 2;				
 				
 				vert_pos[vert_pos_index++] = m_Pos.X;
 				vert_pos[vert_pos_index++] = m_Pos.Y;
@@ -294,6 +292,8 @@ namespace Cubixx_Mobile
 				
 				if (m_LifeTimer <= 0 )	return true;
 
+				// A line uses 2 vertices, not 6.
+				vert_off	= vert_off + 2;
 				
 				SetColData( m_Colour, ref vert_colour, vert_col_index );
 			}
