@@ -22,6 +22,12 @@ public class CControlInput
 
     public static void Update (GamePadData pad_input)
     {
+        // With input turned off by ActivateInput, the pad reads as untouched.
+        if (!_instance.m_AcceptInput)
+        {
+            pad_input = new GamePadData ();
+        }
+
         // Every query below reads this stored snapshot until the next Update.
         _instance.current_pad_data = pad_input;
 		

@@ -133,9 +133,6 @@ namespace Cubixx_Mobile {
         /// </summary>
         public void AddLine(float a_x, float a_y, float b_x, float b_y, 
                             uint col, bool update_texture = true) {
-            if(update_texture) {
-                m_FaceTexture.SetPixels(0,m_TextureData);
-            }
             uint a1 = (uint)(a_x * 128);
             uint a2 = (uint)(a_y * 128);
             uint b1 = (uint)(b_x * 128);
@@ -166,6 +163,9 @@ namespace Cubixx_Mobile {
                 for(uint i  = a1; i <= b1; i++) {
                     m_TextureData[(a2*128)+i] = col ;
                 }
+            }
+            if(update_texture) {
+                m_FaceTexture.SetPixels(0,m_TextureData);
             }
         }
 

@@ -143,6 +143,8 @@ namespace Cubixx_Mobile
 			{
 				m_Verts = new float [m_StrLen *6 *3];	// 3 values per x,y,z
 				m_Textcoords = new float[m_StrLen *6 *2];	// 2 values per u,v
+				if(m_VertexBuffer != null)
+					m_VertexBuffer.Dispose();
 				m_VertexBuffer = new VertexBuffer(m_StrLen *6, VertexFormat.Float3, VertexFormat.Float2);
 			}
 				

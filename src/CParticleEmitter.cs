@@ -87,6 +87,7 @@ namespace Cubixx_Mobile
 		private VertexBuffer m_VertexBuffer = null;
 		private int m_MaxParts = 0;
 		private int m_DrawCount = 0;
+		private int m_DrawOffset = 0;
 		
 		/// <summary>
 		/// This is the default count for Start, meaning endless emission.
@@ -265,6 +266,7 @@ namespace Cubixx_Mobile
 
 			int idx = 0;
 			m_DrawCount = 0;
+			m_DrawOffset = draw_offset;
 			
 			if(m_Particles.Count > 0)
 			{
@@ -579,11 +581,11 @@ namespace Cubixx_Mobile
 				case e_EmitterType.e_ET_SCALE_ARGB:
 				case e_EmitterType.e_ET_VEL_SCALE_ARGB:
 				case e_EmitterType.e_ET_VEL_ACC_SCALE_ROT_A:
-					gfx.DrawArrays(DrawMode.Triangles, 0, (m_DrawCount*6));
+					gfx.DrawArrays(DrawMode.Triangles, m_DrawOffset*6, (m_DrawCount*6));
 					break;
 				case e_EmitterType.e_ET_VEL_ARGB_LINE:
 				{
-					gfx.DrawArrays(DrawMode.Lines, 0, (m_DrawCount*2));
+					gfx.DrawArrays(DrawMode.Lines, m_DrawOffset*6, (m_DrawCount*2));
 				}
 				break;
 				// The starfield ignores the game camera and uses its own fixed projection: a field
@@ -596,7 +598,7 @@ namespace Cubixx_Mobile
 					Matrix4 view_mat = Matrix4.LookAt(new Vector3(0,0,1), new Vector3(0,0,0), new Vector3(0,1,0));
 					trans_mat = new_mat * view_mat;
 					CShaderManager.SetShaderMatrix(CShaderManager.e_Shaders.e_ParticleShader, ref trans_mat);
-					gfx.DrawArrays(DrawMode.Triangles, 0, (m_DrawCount*6));
+					gfx.DrawArrays(DrawMode.Triangles, m_DrawOffset*6, (m_DrawCount*6));
 				}
 				break;
 				}

@@ -179,6 +179,7 @@ namespace Cubixx_Mobile
 	
 					_singletonInstance.m_BGMPlayer.Dispose ();
 					_singletonInstance.m_BGMPlayer = null;
+					_singletonInstance.m_MusicFadeOut = false;
 
 					// Plays the queued track after the old player is nulled, because PlayMusic
 					// only starts a track when m_BGMPlayer is null.
@@ -467,12 +468,16 @@ namespace Cubixx_Mobile
 					foreach (var sound_player in sample.m_SoundPlayerList)
 					{
 						sound_player.Stop ();
+						if (sample.m_3dSound)
+						{
+							sound_player.Dispose ();
+						}
 					}
 
 					if (sample.m_3dSound)
 					{
-						// 3D players are dropped on pause; Update recreates them by distance after
-						// unpause.
+						// 3D players are disposed and dropped on pause; Update recreates them by
+						// distance after unpause.
 						sample.m_SoundPlayerList.Clear ();
 					}
 				}

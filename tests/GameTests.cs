@@ -40,7 +40,11 @@ namespace Cubixx_Mobile.Tests
 			// Up near the top edge, away from the enemy in the middle, then cut across the face.
 			d.Step(36, GamePadButtons.Up);
 			d.Step(2, GamePadButtons.Right | GamePadButtons.Cross);
-			d.Step(85, GamePadButtons.Right);
+			d.Step(10, GamePadButtons.Right);
+			// The line drawn so far, its newest piece included, is on the face's texture.
+			CCubixxFace cut = (CCubixxFace)Driver.Field(d.Player, "m_TempFaceTexture");
+			Assert.Equal((uint[])Driver.Field(cut, "m_TextureData"), (uint[])Driver.Field(cut.GetTexture(), "m_Pixels"));
+			d.Step(75, GamePadButtons.Right);
 			d.Step(30);
 
 			Assert.True(d.Hud.GetPercComplete() > 0.0f);
@@ -79,6 +83,8 @@ namespace Cubixx_Mobile.Tests
 				CrossOwnLine(d);
 			}
 			Assert.True(d.Hud.IsGameOver());
+			// Stopping the music at once during its game-over fade ends the fade too.
+			CSoundEngine.StopMusic(true);
 			d.StepUntil("e_GS_HiScore");
 		}
 

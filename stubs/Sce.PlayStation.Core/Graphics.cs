@@ -73,7 +73,9 @@ namespace Sce.PlayStation.Core.Graphics
 	{
 		public Texture2D(string path, bool mipmap) { ApplicationFile.Find(path); }
 		public Texture2D(int w, int h, bool mipmap, PixelFormat f, PixelBufferOption o) { }
-		public void SetPixels(int level, uint[] pixels) { }
+		// Keeps a copy of what was uploaded, as the GPU would.
+		uint[] m_Pixels;
+		public void SetPixels(int level, uint[] pixels) { m_Pixels = (uint[])pixels.Clone(); }
 	}
 
 	public class ShaderProgram
@@ -91,5 +93,6 @@ namespace Sce.PlayStation.Core.Graphics
 		public int VertexCount { get; }
 		public void SetVertices(int stream, Array data) { }
 		public void SetVertices(int stream, Array data, int to, int from, int count) { }
+		public void Dispose() { }
 	}
 }
