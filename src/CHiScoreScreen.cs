@@ -243,14 +243,14 @@ namespace Cubixx_Mobile
 							// Wrapping up lands on index size-5, the last selectable one. Down
 							// wraps at size-4, so the top four alphabet entries can never be
 							// chosen.
-							m_NewNameLetter	= (int)m_Name[m_LeaderBoardPos].GetAlphabetSize()-5;	
+							m_NewNameLetter	= m_Name[m_LeaderBoardPos].GetAlphabetSize()-5;	
 						}
 					}
 					else
 					if (CControlInput.IsButtonPressed(GamePadButtons.Down))
 					{
 						m_NewNameLetter++;
-						if (m_NewNameLetter >= (int)m_Name[m_LeaderBoardPos].GetAlphabetSize()-4)
+						if (m_NewNameLetter >= m_Name[m_LeaderBoardPos].GetAlphabetSize()-4)
 						{
 							m_NewNameLetter	= 0;	
 						}

@@ -137,10 +137,10 @@ namespace Cubixx_Mobile
 				if ((CControlInput.IsButtonPressed(Sce.PlayStation.Core.Input.GamePadButtons.Up))||
 				    (CControlInput.IsButtonPressed(Sce.PlayStation.Core.Input.GamePadButtons.Down)))
 				{
-					m_TextTargetScale[(int)m_Selected] = 0.8f;
+					m_TextTargetScale[m_Selected] = 0.8f;
 					// Cycles 0 -> 1 -> 0.
 					m_Selected = (m_Selected + 1) % 2;
-					m_TextTargetScale[(int)m_Selected] = 1.2f;
+					m_TextTargetScale[m_Selected] = 1.2f;
 
 					CSoundEngine.PlaySample(m_SFX_ButtonUpDown, false);
 				
